@@ -729,9 +729,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                             };
                             var getListDetailsModels = JsonConvert.DeserializeObject<resultData>(PublicOptions.GetListDetails(AllCore.formid_terminalCust, upCustFormData, "1", "100"))?.result?.data;
                             // A null data list throws here and is caught per customer. A missing
-                            // entry gives null, not "", so the re-add branch below does not run
-                            // for it.
-                            string formInstId = getListDetailsModels.FirstOrDefault()?.formInstId;
+                            // entry gives "", so the re-add branch below runs for it.
+                            string formInstId = getListDetailsModels.FirstOrDefault()?.formInstId ?? "";
 
                             //修改
                             var upflag = PublicOptions.Update(formInstId, upCustFormData1);
@@ -745,11 +744,10 @@ namespace Ralrolix.SyncCustomerToYiDA
                             }
                             else
                             {
-                                // Only an entry with an empty-string id reaches the re-add. The
-                                // re-add targets the channel form id, not the terminal one.
+                                // An entry is re-added only when none was found.
                                 if (formInstId == "")
                                 {
-                                    var yidaId = PublicOptions.Add(AllCore.formid_channelCust, upCustFormData1);
+                                    var yidaId = PublicOptions.Add(AllCore.formid_terminalCust, upCustFormData1);
                                     if (yidaId != "")
                                     {
                                         cust.IsSyncYida = true;

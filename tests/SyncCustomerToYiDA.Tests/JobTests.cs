@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -45,7 +46,7 @@ namespace Ralrolix.SyncCustomerToYiDA.Tests
             Customer(2, 1, "D-OLD", name: "新名称");
             string old = Entry(AllCore.formid_distributionCust, "D-OLD", "旧名称");
             string gone = Entry(AllCore.formid_distributionCust, "D-GONE");
-            string contact = PublicOptions.Add("FORM-CONTACT", new() { { AllCore.field_contactName, "旧联系人" } });
+            string contact = PublicOptions.Add("FORM-CONTACT", new Dictionary<string, string> { { AllCore.field_contactName, "旧联系人" } });
             Insert("CUS_Contacts", new { IdCustomer = 2, Name = "王五", IsSyncYida = true, YidaId = contact });
             string pageSize = AllCore.pageSize;
             AllCore.pageSize = "1";
