@@ -170,8 +170,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                         {
                             // Coordinates are sent as "lng,lat", each rounded to 4 decimals. For
                             // example, "121.473701" and "31.230416" become "121.4737,31.2304".
-                            // Text that is not a number throws and aborts the whole sync.
-                            string longlat = (string.IsNullOrWhiteSpace(cust.Longtiude) || string.IsNullOrWhiteSpace(cust.Latitude)) ? "" : $"{Math.Round(Convert.ToDecimal(cust.Longtiude), 4)},{Math.Round(Convert.ToDecimal(cust.Latitude), 4)}";
+                            // Blank text, or text that is not a number, gives "".
+                            string longlat = decimal.TryParse(cust.Longtiude, out decimal lng) && decimal.TryParse(cust.Latitude, out decimal lat) ? $"{Math.Round(lng, 4)},{Math.Round(lat, 4)}" : "";
 
                             // A null AllCore field name maps to the key "". A second null name
                             // would then throw a duplicate-key exception.
@@ -210,7 +210,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                         if (updateCodeList.Contains(cust.CusCode))
                         {
                             Console.WriteLine(cust.CusCode);
-                            string longlat = (string.IsNullOrWhiteSpace(cust.Longtiude) || string.IsNullOrWhiteSpace(cust.Latitude)) ? "" : $"{Math.Round(Convert.ToDecimal(cust.Longtiude), 4)},{Math.Round(Convert.ToDecimal(cust.Latitude), 4)}";
+                            string longlat = decimal.TryParse(cust.Longtiude, out decimal lng) && decimal.TryParse(cust.Latitude, out decimal lat) ? $"{Math.Round(lng, 4)},{Math.Round(lat, 4)}" : "";
 
                             Dictionary<string, string> upCustFormData = new Dictionary<string, string>
                             {
@@ -375,7 +375,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                         // every run.
                         if (getListDetailsModels is null || getListDetailsModels?.Count() == 0)
                         {
-                            string longlat = (string.IsNullOrWhiteSpace(cust.Longtiude) || string.IsNullOrWhiteSpace(cust.Latitude)) ? "" : $"{Math.Round(Convert.ToDecimal(cust.Longtiude), 4)},{Math.Round(Convert.ToDecimal(cust.Latitude), 4)}";
+                            string longlat = decimal.TryParse(cust.Longtiude, out decimal lng) && decimal.TryParse(cust.Latitude, out decimal lat) ? $"{Math.Round(lng, 4)},{Math.Round(lat, 4)}" : "";
 
                             Dictionary<string, string> custFormData1 = new Dictionary<string, string>
                             {
@@ -631,18 +631,16 @@ namespace Ralrolix.SyncCustomerToYiDA
                         if (getListDetailsModels is null || getListDetailsModels?.Count() == 0)
                         {
                             System.Console.WriteLine("宜搭不存在此客户");
-                            // First() throws when the area id has no row. That is outside the
-                            // per-customer catch, so the whole terminal sync stops. The "?." after
-                            // it never matters.
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.First(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.First(w => w.Id == cust.City)?.Name ?? "" : "";
+                            // An area id with no row gives an empty name.
+                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";
                             string rj = entypDataList.FirstOrDefault(f => f.Id == cust.Nature)?.Name ?? "";
                             string bu = sysRolesDataList.FirstOrDefault(f => f.Id == cust.BusinessDivision)?.Name ?? "";
                             string quy = entypDataList.FirstOrDefault(f => f.Id == cust.AreaId)?.Name ?? "";
-                            string longlat = (string.IsNullOrWhiteSpace(cust.Longtiude) || string.IsNullOrWhiteSpace(cust.Latitude)) ? "" : $"{Math.Round(Convert.ToDecimal(cust.Longtiude), 4)},{Math.Round(Convert.ToDecimal(cust.Latitude), 4)}";
+                            string longlat = decimal.TryParse(cust.Longtiude, out decimal lng) && decimal.TryParse(cust.Latitude, out decimal lat) ? $"{Math.Round(lng, 4)},{Math.Round(lat, 4)}" : "";
 
                             Dictionary<string, string> custFormData = new Dictionary<string, string>
                             {
@@ -851,10 +849,9 @@ namespace Ralrolix.SyncCustomerToYiDA
                         if (getListDetailsModels is null || getListDetailsModels?.Count() == 0)
                         {
                             System.Console.WriteLine("宜搭不存在此客户");
-                            // A missing area row throws, and the whole method aborts because this
-                            // part has no inner catch.
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.First(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.First(w => w.Id == cust.City)?.Name ?? "" : "";
+                            // An area id with no row gives an empty name.
+                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";

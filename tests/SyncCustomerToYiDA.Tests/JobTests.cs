@@ -42,8 +42,8 @@ namespace Ralrolix.SyncCustomerToYiDA.Tests
         [Fact]
         public void DistributionReconcileAddsUpdatesDeletesAndUpdatesContacts()
         {
-            Customer(1, 1, "D-NEW");
-            Customer(2, 1, "D-OLD", name: "新名称");
+            Customer(1, 1, "D-NEW", longtiude: "东经121度", latitude: "31.230416");
+            Customer(2, 1, "D-OLD", name: "新名称", longtiude: "东经121度", latitude: "31.230416");
             string old = Entry(AllCore.formid_distributionCust, "D-OLD", "旧名称");
             string gone = Entry(AllCore.formid_distributionCust, "D-GONE");
             string contact = PublicOptions.Add("FORM-CONTACT", new Dictionary<string, string> { { AllCore.field_contactName, "旧联系人" } });
@@ -59,7 +59,7 @@ namespace Ralrolix.SyncCustomerToYiDA.Tests
                 AllCore.pageSize = pageSize;
             }
 
-            Assert.Single(Entries(AllCore.formid_distributionCust, "D-NEW"));
+            Assert.Equal("", (string)Entries(AllCore.formid_distributionCust, "D-NEW").Single().FormData[AllCore.field_custCoordinate1]);
             Assert.Equal("新名称", (string)Entries(AllCore.formid_distributionCust, "D-OLD").Single().FormData[AllCore.field_custName]);
             Assert.DoesNotContain(Yida.Entries, e => e.FormInstId == gone);
             Assert.True(Synced(1));
@@ -71,7 +71,7 @@ namespace Ralrolix.SyncCustomerToYiDA.Tests
         [Fact]
         public void ChannelSyncAddsUnsyncedCustomersAndKeepsTheNewestOfDuplicates()
         {
-            Customer(1, 2, "C-NEW");
+            Customer(1, 2, "C-NEW", longtiude: "东经121度", latitude: "31.230416");
             Customer(2, 2, "C-DUP");
             Entry(AllCore.formid_channelCust, "C-DUP");
             System.Threading.Thread.Sleep(5);
@@ -89,6 +89,7 @@ namespace Ralrolix.SyncCustomerToYiDA.Tests
         {
             Customer(1, 3, "T-NEW", longtiude: "121.473701", latitude: "31.230416");
             Customer(2, 3, "T-THERE", daysSinceUpdate: 2);
+            Execute("UPDATE `CUS_Customer` SET `Province` = 99 WHERE `Id` = 1");
             Entry(AllCore.formid_terminalCust, "T-THERE");
 
             Program.SyncTerminalCustomerToYida();
