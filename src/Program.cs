@@ -99,7 +99,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                     // reached. A missing type therefore ends this sync through the outer catch.
                     var typeId = dbContextClient.Queryable<BA_SysEnType>().Where(w => w.Describe == "客户类型" && w.Name == "分销/直供")?.First().Id ?? 0;
                     //获取业务数据库数据
-                    var cusListData = dbContextClient.Queryable<BA_SysArea>().ToList();
+                    var areaListData = dbContextClient.Queryable<BA_SysArea>().ToList();
                     var personListData = dbContextClient.Queryable<OR_Person>().ToList();
                     var entypDataList = dbContextClient.Queryable<BA_SysEnType>().ToList();
                     var sysRolesDataList = dbContextClient.Queryable<AC_SysRoles>().ToList();
@@ -157,8 +157,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                     {
                         // Province and city ids of null or 0 mean "none" and give an empty name.
                         // An id with no area row also gives an empty name.
-                        string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
-                        string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
+                        string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                        string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                         string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                         string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                         var status = cust.Status == true ? "启用" : "停用";
@@ -330,27 +330,27 @@ namespace Ralrolix.SyncCustomerToYiDA
                 SqlSugarContext dbContext = new SqlSugarContext();
                 using (SqlSugarScope dbContextClient = dbContext.DbContext)
                 {
-                    var cusListData = dbContextClient.Queryable<BA_SysArea>().ToList();
+                    var areaListData = dbContextClient.Queryable<BA_SysArea>().ToList();
                     var personListData = dbContextClient.Queryable<OR_Person>().ToList();
 
                     // These are distribution customers, loaded only to resolve a channel
                     // customer's Distributor id to a company name.
-                    var typeId = dbContextClient.Queryable<BA_SysEnType>().Where(w => w.Describe == "客户类型" && w.Name == "分销/直供")?.First().Id ?? 0;
+                    var distributionTypeId = dbContextClient.Queryable<BA_SysEnType>().Where(w => w.Describe == "客户类型" && w.Name == "分销/直供")?.First().Id ?? 0;
                     //获取业务数据库数据
-                    var custData = dbContextClient.Queryable<CUS_Customer>().Where(w => w.CustomerTypeId == typeId)
+                    var distributionCustData = dbContextClient.Queryable<CUS_Customer>().Where(w => w.CustomerTypeId == distributionTypeId)
                         .ToList();
                     var entypDataList = dbContextClient.Queryable<BA_SysEnType>().ToList();
                     var sysRolesDataList = dbContextClient.Queryable<AC_SysRoles>().ToList();
-                    var CustomerTypeId = dbContextClient.Queryable<BA_SysEnType>().Where(w => w.Describe == "客户类型" && w.Name == "渠道")?.First().Id ?? 0;
+                    var channelTypeId = dbContextClient.Queryable<BA_SysEnType>().Where(w => w.Describe == "客户类型" && w.Name == "渠道")?.First().Id ?? 0;
 
                     // IsSyncYida != true also matches rows where the flag is null.
-                    var resCustData = dbContextClient.Queryable<CUS_Customer>().Where(w => w.CustomerTypeId == CustomerTypeId && w.IsSyncYida != true)
+                    var resCustData = dbContextClient.Queryable<CUS_Customer>().Where(w => w.CustomerTypeId == channelTypeId && w.IsSyncYida != true)
                     .ToList();
                     //添加
                     foreach (var cust in resCustData)
                     {
-                        string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
-                        string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
+                        string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                        string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                         string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                         string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                         var status = cust.Status == true ? "启用" : "停用";
@@ -358,7 +358,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                         string rj = entypDataList.FirstOrDefault(f => f.Id == cust.Nature)?.Name ?? "";
                         string bu = sysRolesDataList.FirstOrDefault(f => f.Id == cust.BusinessDivision)?.Name ?? "";
 
-                        string distributor = custData.FirstOrDefault(f => f.Id == cust.Distributor)?.CompanyName??"";
+                        string distributor = distributionCustData.FirstOrDefault(f => f.Id == cust.Distributor)?.CompanyName??"";
 
                         string distributorQY = entypDataList.FirstOrDefault(f => f.Id == cust.AreaId)?.Name ?? "";
 
@@ -424,8 +424,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                             // stay until a later run.
                             for (int i = 1; i < getListDetailsModels2.Count(); i++)
                             {
-                                bool flagg = PublicOptions.Delete(getListDetailsModels2[i].formInstId);
-                                if (flagg)
+                                bool flag = PublicOptions.Delete(getListDetailsModels2[i].formInstId);
+                                if (flag)
                                 {
                                     Console.WriteLine("删除一条重复成功：" + cust.CusCode);
                                     LogHelper.WriteLog(cust.CusCode, "删除一条重复成功：");
@@ -437,7 +437,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                     // With a daily schedule, changes between runs are picked up only if the runs
                     // are at most one day apart.
                     DateTime nowTime = DateTime.Now.AddDays(-1);
-                    var custData2 = dbContextClient.Queryable<CUS_Customer>().Where(w => w.CustomerTypeId == CustomerTypeId 
+                    var custData2 = dbContextClient.Queryable<CUS_Customer>().Where(w => w.CustomerTypeId == channelTypeId 
                     && w.IsSyncYida == true    
                     && w.UpdateTime > nowTime).ToList();
 
@@ -447,8 +447,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                         try
                         {
                             Console.WriteLine(cust.CusCode);
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
+                            string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";
@@ -457,7 +457,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                             string rj = entypDataList.FirstOrDefault(f => f.Id == cust.Nature.GetValueOrDefault())?.Name ?? "";
                             string bu = sysRolesDataList.FirstOrDefault(f => f.Id == cust.BusinessDivision)?.Name ?? "";
 
-                            string distributor = custData.FirstOrDefault(f => f.Id == cust.Distributor)?.CompanyName ?? "";
+                            string distributor = distributionCustData.FirstOrDefault(f => f.Id == cust.Distributor)?.CompanyName ?? "";
 
                             string distributorQY = entypDataList.FirstOrDefault(f => f.Id == cust.AreaId)?.Name ?? "";
                             string longlat = (string.IsNullOrWhiteSpace(cust.Longtiude) || string.IsNullOrWhiteSpace(cust.Latitude)) ? "" : $"{Math.Round(Convert.ToDecimal(cust.Longtiude), 4)},{Math.Round(Convert.ToDecimal(cust.Latitude), 4)}";
@@ -527,8 +527,8 @@ namespace Ralrolix.SyncCustomerToYiDA
 
                                 for (int i = 1; i < getListDetailsModels2.Count(); i++)
                                 {
-                                    bool flagg = PublicOptions.Delete(getListDetailsModels2[i].formInstId);
-                                    if (flagg)
+                                    bool flag = PublicOptions.Delete(getListDetailsModels2[i].formInstId);
+                                    if (flag)
                                     {
                                         Console.WriteLine("删除一条重复成功：" + cust.CusCode);
                                         LogHelper.WriteLog(cust.CusCode, "删除一条重复成功：");
@@ -609,7 +609,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                 SqlSugarContext dbContext = new SqlSugarContext();
                 using (SqlSugarScope dbContextClient = dbContext.DbContext)
                 {
-                    var cusListData = dbContextClient.Queryable<BA_SysArea>().ToList();
+                    var areaListData = dbContextClient.Queryable<BA_SysArea>().ToList();
                     var personListData = dbContextClient.Queryable<OR_Person>().ToList();
                     var entypDataList = dbContextClient.Queryable<BA_SysEnType>().ToList();
                     var sysRolesDataList = dbContextClient.Queryable<AC_SysRoles>().ToList();
@@ -632,8 +632,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                         {
                             System.Console.WriteLine("宜搭不存在此客户");
                             // An area id with no row gives an empty name.
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
+                            string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";
@@ -694,8 +694,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                         {
                             // A missing area throws here, but this is inside the per-customer
                             // catch, so only this customer is skipped.
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.First(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.First(w => w.Id == cust.City)?.Name ?? "" : "";
+                            string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.First(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? areaListData.First(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";
@@ -829,7 +829,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                 SqlSugarContext dbContext = new SqlSugarContext();
                 using (SqlSugarScope dbContextClient = dbContext.DbContext)
                 {
-                    var cusListData = dbContextClient.Queryable<BA_SysArea>().ToList();
+                    var areaListData = dbContextClient.Queryable<BA_SysArea>().ToList();
                     var personListData = dbContextClient.Queryable<OR_Person>().ToList();
                     var entypDataList = dbContextClient.Queryable<BA_SysEnType>().ToList();
                     var sysRolesDataList = dbContextClient.Queryable<AC_SysRoles>().ToList();
@@ -850,8 +850,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                         {
                             System.Console.WriteLine("宜搭不存在此客户");
                             // An area id with no row gives an empty name.
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
+                            string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";
@@ -905,8 +905,8 @@ namespace Ralrolix.SyncCustomerToYiDA
                         try
                         {
 
-                            string province = cust.Province.HasValue && cust.Province != 0 ? cusListData.First(w => w.Id == cust.Province)?.Name ?? "" : "";
-                            string city = cust.City.HasValue && cust.City != 0 ? cusListData.First(w => w.Id == cust.City)?.Name ?? "" : "";
+                            string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.First(w => w.Id == cust.Province)?.Name ?? "" : "";
+                            string city = cust.City.HasValue && cust.City != 0 ? areaListData.First(w => w.Id == cust.City)?.Name ?? "" : "";
                             string userId = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.PsnNum ?? "";
                             string userName = personListData.FirstOrDefault(f => f.Id == cust.SalesRepresentativer)?.Name ?? "";
                             var status = cust.Status == true ? "启用" : "停用";
@@ -1018,10 +1018,10 @@ namespace Ralrolix.SyncCustomerToYiDA
         /// </summary>
         public class resultData
         {
-            public dataes result { get; set; }
+            public pageModel result { get; set; }
             public bool success { get; set; }
         }
-        public class dataes
+        public class pageModel
         {
             public List<dataModel> data { get; set; }
             public int totalCount { get; set; }
