@@ -622,7 +622,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                     //添加
                     foreach (var cust in custData)
                     {
-                        System.Console.WriteLine("name：：" + cust.CompanyName);
+                        Console.WriteLine("name：：" + cust.CompanyName);
                         Dictionary<string, object> cFormData = new Dictionary<string, object>
                         {
                             { AllCore.field_custCode??"",cust.CusCode}
@@ -630,7 +630,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                         var getListDetailsModels = JsonConvert.DeserializeObject<resultData>(PublicOptions.GetListDetails(AllCore.formid_terminalCust, cFormData, "1", "100"))?.result?.data;
                         if (getListDetailsModels is null || getListDetailsModels?.Count() == 0)
                         {
-                            System.Console.WriteLine("宜搭不存在此客户");
+                            Console.WriteLine("宜搭不存在此客户");
                             // An area id with no row gives an empty name.
                             string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
                             string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
@@ -840,7 +840,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                     //添加
                     foreach (var cust in custData)
                     {
-                        System.Console.WriteLine("name：：" + cust.CompanyName);
+                        Console.WriteLine("name：：" + cust.CompanyName);
                         Dictionary<string, object> cFormData = new Dictionary<string, object>
                         {
                             { AllCore.field_custCode??"",cust.CusCode}
@@ -848,7 +848,7 @@ namespace Ralrolix.SyncCustomerToYiDA
                         var getListDetailsModels = JsonConvert.DeserializeObject<resultData>(PublicOptions.GetListDetails(AllCore.formid_terminalCust, cFormData, "1", "100"))?.result?.data;
                         if (getListDetailsModels is null || getListDetailsModels?.Count() == 0)
                         {
-                            System.Console.WriteLine("宜搭不存在此客户");
+                            Console.WriteLine("宜搭不存在此客户");
                             // An area id with no row gives an empty name.
                             string province = cust.Province.HasValue && cust.Province != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.Province)?.Name ?? "" : "";
                             string city = cust.City.HasValue && cust.City != 0 ? areaListData.FirstOrDefault(w => w.Id == cust.City)?.Name ?? "" : "";
